@@ -33,8 +33,8 @@ public class GameManager : MonoBehaviour
     {
         if (gameOverPanel != null)
         {
-            gameOverPanel.SetActive(false);
             gameOverHighestWaveText = gameOverPanel.GetComponentInChildren<TextMeshProUGUI>();
+            gameOverPanel.SetActive(false);
         }
 
         // The saved best wave is read once at start and is only overwritten when a run beats it.

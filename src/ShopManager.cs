@@ -128,14 +128,15 @@ public class ShopManager : MonoBehaviour
         }
         else if (chosenUpgrade.upgradeName == "Vaccine (RARE)")
         {
-            // Every matching cell is cloned in place. The clones are not registered with
-            // GameManager, so the live-cell count no longer matches the actual number of cells.
+            // Every matching cell is cloned in place, and each clone is registered with GameManager
+            // as the spawners do, so the live-cell count still matches the actual number of cells.
             GameObject[] allCells = GameObject.FindGameObjectsWithTag("PlayerCell");
             foreach (GameObject cell in allCells)
             {
                 if (cell.name.Contains("Red") || cell.name.Contains("Blood"))
                 {
                     Instantiate(cell, cell.transform.position, Quaternion.identity);
+                    GameManager.Instance.RegisterPlayerCell();
                 }
             }
         }
