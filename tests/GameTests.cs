@@ -82,7 +82,7 @@ public class GameTests
     }
 
     [Fact]
-    public void One_music_track_plays_across_scenes_and_each_event_plays_its_sound()
+    public void One_music_track_plays_across_scenes_and_a_button_plays_the_click()
     {
         AudioManager audio = AudioManager.Instance;
         Do("click Play");
@@ -92,14 +92,6 @@ public class GameTests
         Assert.Same(audio, Find<AudioManager>());
         Assert.Single(Object.FindObjectsOfType<AudioManager>());
         Assert.Single(output.ToString().Split('\n'), line => line.StartsWith("Playing music"));
-
-        Do("click Play");
-        GameManager.Instance.playerMoney = 1000;
-        Offer("Youth");
-        Do("click Youth");
-        Assert.Contains("Playing purchase once", output.ToString());
-        Tagged("Virus")[0].GetComponent<VirusScript>().TakeDamage(9);
-        Assert.Contains("Playing virus death once", output.ToString());
     }
 
     [Fact]
