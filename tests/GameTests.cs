@@ -19,11 +19,6 @@ public class GameTests
     {
         Console.SetOut(output);
         PlayerPrefs.path = Path.GetTempFileName();
-        NewGame();
-    }
-
-    static void NewGame()
-    {
         Engine.Reset();
         Host.Start();
     }
