@@ -125,7 +125,7 @@ namespace UnityEngine
 
         public Transform transform { get; }
         public bool activeSelf => active;
-        public bool activeInHierarchy => active && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
+        internal bool activeInHierarchy => active && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
         internal override bool destroyed => gone;
 
         public void SetActive(bool value)
