@@ -75,9 +75,13 @@ public class VirusScript : MonoBehaviour
 
     public void TakeDamage(int amount)
     {
+        // Destroy waits for the end of the frame, so a second hit in the same frame finds the virus
+        // already dead and pays nothing more.
+        if (health <= 0)
+            return;
+
         health -= amount;
-        // Health can drop below zero on a big hit, and the death reward is still paid only once
-        // because the object is destroyed.
+        // Health can drop below zero on a big hit.
         if (health <= 0)
         {
             // Give money when virus dies

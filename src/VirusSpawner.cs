@@ -28,6 +28,7 @@ public class VirusSpawner : MonoBehaviour
     private Camera mainCam;
     private bool isSpawning = false;
     private Coroutine waveCoroutine;
+    private Coroutine spawnCoroutine;
 
     private ShopManager shopManager;
 
@@ -78,7 +79,7 @@ public class VirusSpawner : MonoBehaviour
             }
 
             isSpawning = true;
-            StartCoroutine(SpawnViruses());
+            spawnCoroutine = StartCoroutine(SpawnViruses());
 
             // The one-second delay lets the first spawns appear, so the clear check below doesn't
             // pass straight away on an empty field.
@@ -209,6 +210,13 @@ public class VirusSpawner : MonoBehaviour
         {
             StopCoroutine(waveCoroutine);
         }
+
+        // A wave that is still spawning stops too, so no viruses arrive in the reopened shop.
+        if (spawnCoroutine != null)
+        {
+            StopCoroutine(spawnCoroutine);
+        }
+        isSpawning = false;
 
         internalWave = 0;
         virusesPerWave = 5;

@@ -322,7 +322,7 @@ public class GameTests
     {
         Do("click Play");
         Do("click Next Wave");
-        Do("wait 4");
+        Do("wait 1");
         BloodSpawner blood = Find<BloodSpawner>();
         blood.ResetSpawner();
         Assert.False(blood.gameStarted);
@@ -334,6 +334,9 @@ public class GameTests
         Assert.True(spawner.IsShopOpen());
         Assert.Equal(5, spawner.virusesPerWave);
         Assert.Equal(0.5f, spawner.spawnDelayBetweenViruses);
+        int spawned = output.ToString().Split("Virus Spawned").Length;
+        Do("wait 2");
+        Assert.Equal(spawned, output.ToString().Split("Virus Spawned").Length);
 
         Do("click Next Wave");
         Assert.Equal("Wave: 1", Text("WaveText"));
